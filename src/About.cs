@@ -38,7 +38,7 @@ namespace ObteBex
             {
                 // The same resource string is both the href and the visible text, so changing it
                 // updates both.
-                textView6.TextFormatted = Android.Text.Html.FromHtml("<a href='" + Resources.GetString(Resource.String.web_url) + "'>" + Resources.GetString(Resource.String.web_url) + "</a>");
+                textView6.TextFormatted = Android.Text.Html.FromHtml("<a href='" + Resources.GetString(Resource.String.dtlink) + "'>" + Resources.GetString(Resource.String.dtlink) + "</a>");
             }
 
             imageMasthead = FindViewById<ImageView>(Resource.Id.imageMasthead);

@@ -30,7 +30,7 @@ namespace ObteBex
 
             SetContentView (Resource.Layout.ActiveGames);
 			
-			lvResults = FindViewById<ListView>(Resource.Id.lvActive);
+			lvResults = FindViewById<ListView>(Resource.Id.lvResults);
 			lvResults.ItemClick += new EventHandler<AdapterView.ItemClickEventArgs>(lvResults_ItemClick);
 			
             SetupGames();
@@ -201,12 +201,12 @@ namespace ObteBex
 			
             // Recycled views are reused as is, so every field below has to be set on every call or
             // stale values would show.
-            var view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ListItem_ActiveGame, parent, false)) as LinearLayout;		
+            var view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ActiveGameGridItem, parent, false)) as LinearLayout;		
 
-            TextView tvName = view.FindViewById(Resource.Id.tvType) as TextView;
-            TextView tvOpponent = view.FindViewById(Resource.Id.tvOpponent) as TextView;
-            TextView tvDialin = view.FindViewById(Resource.Id.tvDialin) as TextView;
-            LinearLayout myBG = view.FindViewById(Resource.Id.myBG) as LinearLayout;
+            TextView tvName = view.FindViewById(Resource.Id.grid_item_type) as TextView;
+            TextView tvOpponent = view.FindViewById(Resource.Id.grid_item_opponent) as TextView;
+            TextView tvDialin = view.FindViewById(Resource.Id.grid_item_status) as TextView;
+            LinearLayout myBG = view.FindViewById(Resource.Id.ll1) as LinearLayout;
 
             // Any type other than "sportsman_500" is shown as the Pro tree.
             string typeString = (item.Type.Equals("sportsman_500")) ? "Sportsman (0.500)" : "Pro (0.400)";

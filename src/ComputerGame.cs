@@ -72,7 +72,7 @@ namespace ObteBex
             string rounds = repos.GetPreference("default_rounds", "5");
             string tree = repos.GetPreference("default_tree", "Sportsman (0.500)");
 
-            string[] arr1 = Resources.GetStringArray(Resource.Array.numRounds);
+            string[] arr1 = Resources.GetStringArray(Resource.Array.lblRounds);
             int i1 = 0;
             // Starts at index 1, not 0, so a saved rounds value missing from the array selects the
             // second entry.
@@ -88,7 +88,7 @@ namespace ObteBex
             
             spinRounds.SetSelection(j1);
 
-            string[] arr = Resources.GetStringArray(Resource.Array.treeTypes);
+            string[] arr = Resources.GetStringArray(Resource.Array.lblTreeTypes);
             int i = 0;
             // An unmatched saved tree falls back to the first array entry; a later duplicate match
             // wins.

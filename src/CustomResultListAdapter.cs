@@ -52,12 +52,12 @@ namespace ObteBex
 			
             // Reuses the active-game row layout, so the dial-in field is where the winner text
             // goes.
-            var view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ListItem_ActiveGame, parent, false)) as LinearLayout;
+            var view = (convertView ?? context.LayoutInflater.Inflate(Resource.Layout.ActiveGameGridItem, parent, false)) as LinearLayout;
 
-            TextView tvName = view.FindViewById(Resource.Id.tvType) as TextView;
-            TextView tvOpponent = view.FindViewById(Resource.Id.tvOpponent) as TextView;
-            TextView tvStatus = view.FindViewById(Resource.Id.tvDialin) as TextView;
-            LinearLayout myBG = view.FindViewById<LinearLayout>(Resource.Id.myBG);
+            TextView tvName = view.FindViewById(Resource.Id.grid_item_type) as TextView;
+            TextView tvOpponent = view.FindViewById(Resource.Id.grid_item_opponent) as TextView;
+            TextView tvStatus = view.FindViewById(Resource.Id.grid_item_status) as TextView;
+            LinearLayout myBG = view.FindViewById<LinearLayout>(Resource.Id.ll1);
 			
 			string typeString = (item.Type.Equals("sportsman_500")) ? "Sportsman (0.500)" : "Pro (0.400)";
 			

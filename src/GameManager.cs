@@ -279,4 +279,21 @@ namespace ObteBex
             GameRef = game_ref;
         }
     }
+
+    public class GameRoundSummary {
+        public string Round { get; set; }
+        public string MyReaction { get; set; }
+        public string OppReaction { get; set; }
+        public string Winner { get; set; }
+        public string Opponent { get; set; }
+
+        public GameRoundSummary(string round, string my_reaction, string opp_reaction, string winner, string opponent)
+        {
+            Round = round;
+            MyReaction = my_reaction;
+            OppReaction = opp_reaction;
+            Winner = winner;
+            Opponent = opponent;
+        }
+    }
 }

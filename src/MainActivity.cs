@@ -71,7 +71,7 @@ namespace ObteBex
             btnRefresh = FindViewById<Button>(Resource.Id.btnRefresh);
             btnAwards = FindViewById<Button>(Resource.Id.btnAwards);
             guestMsgLayout = FindViewById<RelativeLayout>(Resource.Id.guestMsgLayout);
-            guestMsg = FindViewById<TextView>(Resource.Id.txtGuestMsg);
+            guestMsg = FindViewById<TextView>(Resource.Id.guestMsg);
             if (btnRandom != null) { btnRandom.Click += btnRandom_Click; }
             if (btnAwards != null) { btnAwards.Click += btnAwards_Click; }
             if (btnComputer != null) { btnComputer.Click += btnComputer_Click; }
@@ -286,7 +286,7 @@ namespace ObteBex
         public override bool OnCreateOptionsMenu(IMenu menu)
         {
             MenuInflater inflater = new Android.Views.MenuInflater(this);
-            inflater.Inflate(Resource.Layout.main_menu, menu);
+            inflater.Inflate(Resource.Layout.UserMenu, menu);
 
             return true;
         }
@@ -296,9 +296,9 @@ namespace ObteBex
             Intent act = null;
             switch (item.ItemId)
             {
-                case Resource.Id.menu_about: act = new Intent(this, typeof(About)); break;
-                case Resource.Id.menu_logout: _user.Logout(); break;
-                case Resource.Id.menu_feedback: act = new Intent(this, typeof(Feedback)); break;
+                case Resource.Id.mnuAbout: act = new Intent(this, typeof(About)); break;
+                case Resource.Id.mnuLogout: _user.Logout(); break;
+                case Resource.Id.mnuFeedback: act = new Intent(this, typeof(Feedback)); break;
             }
             if (act != null)
             {

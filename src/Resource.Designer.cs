@@ -20,6 +20,18 @@ namespace ObteBex
 		public class Animation
 		{
 			
+			// aapt resource value: 0x7f040004
+			public const int anim20 = 2130968580;
+			
+			// aapt resource value: 0x7f040005
+			public const int anim21 = 2130968581;
+			
+			// aapt resource value: 0x7f040006
+			public const int anim22 = 2130968582;
+			
+			// aapt resource value: 0x7f040007
+			public const int anim23 = 2130968583;
+			
 			// aapt resource value: 0x7f040000
 			public const int enter = 2130968576;
 			
@@ -31,6 +43,18 @@ namespace ObteBex
 			
 			// aapt resource value: 0x7f040003
 			public const int exit_opp = 2130968579;
+			
+			// aapt resource value: 0x7f040008
+			public const int push_left_enter = 2130968584;
+			
+			// aapt resource value: 0x7f040009
+			public const int push_left_exit = 2130968585;
+			
+			// aapt resource value: 0x7f04000a
+			public const int push_right_enter = 2130968586;
+			
+			// aapt resource value: 0x7f04000b
+			public const int push_right_exit = 2130968587;
 			
 			static Animation()
 			{
@@ -75,6 +99,15 @@ namespace ObteBex
 		
 		public class Drawable
 		{
+			
+			// aapt resource value: 0x7f02002b
+			public const int active_bg_blue = 2130837547;
+			
+			// aapt resource value: 0x7f02002c
+			public const int active_bg_gray = 2130837548;
+			
+			// aapt resource value: 0x7f02002d
+			public const int active_bg_green = 2130837549;
 			
 			// aapt resource value: 0x7f020000
 			public const int bgh13 = 2130837504;
@@ -148,11 +181,20 @@ namespace ObteBex
 			// aapt resource value: 0x7f020017
 			public const int lanebutton = 2130837527;
 			
+			// aapt resource value: 0x7f02002e
+			public const int littletrieye = 2130837550;
+			
 			// aapt resource value: 0x7f020018
 			public const int loser1 = 2130837528;
 			
 			// aapt resource value: 0x7f020019
 			public const int loser1x150 = 2130837529;
+			
+			// aapt resource value: 0x7f02002f
+			public const int menu_button = 2130837551;
+			
+			// aapt resource value: 0x7f020030
+			public const int menu_button_disabled = 2130837552;
 			
 			// aapt resource value: 0x7f02001a
 			public const int offbutton = 2130837530;
