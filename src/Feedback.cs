@@ -28,8 +28,8 @@ namespace ObteBex
 		ImageView imageMasthead;
 
 		/// <summary>
-		/// The masthead view is looked up but its click handler is never attached here, unlike the
-		/// About and ComputerGame screens.
+		/// Wires the OK and Cancel buttons and the masthead, which opens the site as on the About
+		/// and ComputerGame screens.
 		/// </summary>
 		protected override void OnCreate (Bundle bundle)
 		{
@@ -54,6 +54,7 @@ namespace ObteBex
 			}
 
 			imageMasthead = FindViewById<ImageView>(Resource.Id.imageMasthead);
+			imageMasthead.Click += imageMasthead_Click;
 		}
 
         void imageMasthead_Click(object sender, EventArgs e)

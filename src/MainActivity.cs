@@ -217,6 +217,7 @@ namespace ObteBex
 
             if (_games.HasRandomInvites())
             {
+                txtRands.Visibility = ViewStates.Visible;
                 txtRands.Text = "Waiting on " + _games.RandomInvites().ToString() + " Random Game Requests";
             }
             else
