@@ -36,6 +36,11 @@ namespace ObteBex
       private User _user;
       private GameManager _gm;
 
+      /// <summary>
+      /// Request code for DetailedResults; its Ok (Rematch) brings up the rematch prompt.
+      /// </summary>
+      const int REQ_DETAILS = 0;
+
       protected override void OnCreate(Bundle bundle)
       {
         base.OnCreate(bundle);
@@ -88,11 +93,22 @@ namespace ObteBex
         intent.PutExtra("guid", staticResult.Guid);
         RunOnUiThread(() => 
           {
-            this.StartActivity(intent);
+            this.StartActivityForResult(intent, REQ_DETAILS);
             OverridePendingTransition(Resource.Animation.enter, Resource.Animation.exit);  
           }
         );
 
+      }
+
+      protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+      {
+        base.OnActivityResult(requestCode, resultCode, data);
+
+        // A status equal to the opponent's name means the opponent won.
+        if (requestCode == REQ_DETAILS && resultCode == Result.Ok)
+        {
+          ShowCopyDialog(this, !staticResult.Status.Equals(staticResult.Opponent));
+        }
       }
 
       /// <summary>

@@ -85,6 +85,8 @@ namespace Android.App
 
         public void StartActivityForResult(Type type, int requestCode) => Phone.StartActivity(new Intent(this, type), this, requestCode);
 
+        public void StartActivityForResult(Intent intent, int requestCode) => Phone.StartActivity(intent, this, requestCode);
+
         public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
         public void SetResult(Result resultCode, Intent data)

@@ -35,7 +35,7 @@ namespace Android.Database.Sqlite
 
         protected SQLiteOpenHelper(Context context, string name, SQLiteDatabase.ICursorFactory factory, int version)
         {
-            _path = Path.Combine(Device.Current.DataDir, name + ".db");
+            _path = Path.Combine(context.Phone.DataDir, name + ".db");
             _version = version;
         }
 
