@@ -270,7 +270,7 @@ namespace ObteBex
 
             foreach (var line in lines)
             {
-                if (line.Length > 1)
+                if (line.Length > 0)
                 {
                     var breaksup = line.Split(',');
                     rerunCount = Convert.ToInt16(breaksup[0]);

@@ -270,7 +270,7 @@ namespace RacingServer
                 return Invariant($"0,{user?.Reruns ?? 0}\n");
             }
             bool rerun = Text(form, "rr") == "1";
-            if (mine.Reactions.Count >= game.Rounds || (rerun && (user.Reruns <= 0 || mine.Reactions.Count == 0)))
+            if (rerun ? user.Reruns <= 0 || mine.Reactions.Count == 0 : mine.Reactions.Count >= game.Rounds)
             {
                 return Invariant($"0,{user.Reruns}\n");
             }
