@@ -7,7 +7,7 @@ using Android.Views;
 
 namespace Android.App
 {
-    public enum Result { Canceled = 0, FirstUser = 1, Ok = -1 }
+    public enum Result { Canceled = 0, Ok = -1 }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ActivityAttribute : Attribute
@@ -118,10 +118,6 @@ namespace Android.App
     /// <summary>StartService with its class runs OnHandleIntent.</summary>
     public abstract class IntentService : Service
     {
-        protected IntentService() { }
-
-        protected IntentService(string name) { }
-
         protected abstract void OnHandleIntent(Intent intent);
 
         internal void HandleIntent(Intent intent) => OnHandleIntent(intent);
@@ -153,20 +149,15 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        internal PendingIntent(Intent intent) { Intent = intent; }
+        internal PendingIntent() { }
 
-        internal Intent Intent { get; }
-
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(intent);
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent();
     }
 
     public class Notification : Java.Lang.Object
     {
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public int SmallIcon { get; internal set; }
-        public PendingIntent ContentIntent { get; internal set; }
-        public bool AutoCancel { get; internal set; }
 
         public override string ToString() => Title + ": " + Text;
     }
@@ -183,19 +174,13 @@ namespace Android.Support.V4.App
 
     public class TaskStackBuilder : Java.Lang.Object
     {
-        private readonly List<Intent> _intents = new List<Intent>();
-
         public static TaskStackBuilder Create(Context context) => new TaskStackBuilder();
 
         public TaskStackBuilder AddParentStack(Java.Lang.Class sourceActivityClass) => this;
 
-        public TaskStackBuilder AddNextIntent(Intent nextIntent)
-        {
-            _intents.Add(nextIntent);
-            return this;
-        }
+        public TaskStackBuilder AddNextIntent(Intent nextIntent) => this;
 
-        public PendingIntent GetPendingIntent(int requestCode, int flags) => new PendingIntent(_intents[_intents.Count - 1]);
+        public PendingIntent GetPendingIntent(int requestCode, int flags) => new PendingIntent();
     }
 
     public static class NotificationCompat
@@ -208,9 +193,9 @@ namespace Android.Support.V4.App
 
             public Builder SetContentTitle(string title) { _notification.Title = title; return this; }
             public Builder SetContentText(string text) { _notification.Text = text; return this; }
-            public Builder SetSmallIcon(int icon) { _notification.SmallIcon = icon; return this; }
-            public Builder SetContentIntent(PendingIntent intent) { _notification.ContentIntent = intent; return this; }
-            public Builder SetAutoCancel(bool autoCancel) { _notification.AutoCancel = autoCancel; return this; }
+            public Builder SetSmallIcon(int icon) { Device.Current.ResourceFile(icon, "drawable"); return this; }
+            public Builder SetContentIntent(PendingIntent intent) => this;
+            public Builder SetAutoCancel(bool autoCancel) => this;
 
             public Notification Build() => _notification;
         }

@@ -15,7 +15,6 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string NotificationService = "notification";
-        public const string PowerService = "power";
 
         internal virtual Device Phone => Device.Current;
 
@@ -38,7 +37,6 @@ namespace Android.Content
         public Java.Lang.Object GetSystemService(string name) => name switch
         {
             NotificationService => new NotificationManager(),
-            PowerService => new PowerManager(),
             _ => null,
         };
     }
@@ -163,7 +161,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+    public enum ScreenOrientation { Landscape = 0, Portrait = 1 }
 }
 
 namespace Android.Content.Res
@@ -175,20 +173,12 @@ namespace Android.Content.Res
 
         internal Resources(Device phone) { _phone = phone; }
 
-        public string GetString(int id) => Value(_phone.Strings, id);
+        public string GetString(int id) => Device.Named(_phone.Strings, _phone.ResourceName(id));
 
-        public string[] GetStringArray(int id) => Value(_phone.Arrays, id);
+        public string[] GetStringArray(int id) => Device.Named(_phone.Arrays, _phone.ResourceName(id));
 
         public Android.Graphics.Drawables.Drawable GetDrawable(int id) =>
             new Android.Graphics.Drawables.Drawable(_phone.ResourceFile(id, "drawable"));
-
-        private T Value<T>(Dictionary<string, T> values, int id)
-        {
-            var name = _phone.ResourceName(id);
-            if (!values.TryGetValue(name, out var value))
-                throw new NotFoundException("Resource ID #0x" + id.ToString("x") + " (" + name + ")");
-            return value;
-        }
 
         public class NotFoundException : Exception
         {

@@ -10,9 +10,8 @@ using SQLitePCL;
 
 namespace Android.Database
 {
-    public interface ICursor : IDisposable
+    public interface ICursor
     {
-        int Count { get; }
         bool MoveToNext();
         int GetInt(int columnIndex);
         string GetString(int columnIndex);
@@ -55,7 +54,9 @@ namespace Android.Database.Sqlite
             if (_db != null && _db.IsOpen)
                 return _db;
             _db = new SQLiteDatabase(_path);
-            int stored = _db.GetCursor("PRAGMA user_version", null).GetInt(0);
+            ICursor version = _db.RawQuery("PRAGMA user_version", null);
+            version.MoveToNext();
+            int stored = version.GetInt(0);
             if (stored == 0)
                 OnCreate(_db);
             else if (stored < _version)
@@ -87,13 +88,6 @@ namespace Android.Database.Sqlite
         public ICursor RawQuery(string sql, string[] selectionArgs) => new Cursor(Run(sql, selectionArgs));
 
         public void Close() => _connection.Close();
-
-        internal Cursor GetCursor(string sql, string[] args)
-        {
-            var cursor = new Cursor(Run(sql, args));
-            cursor.MoveToNext();
-            return cursor;
-        }
 
         /// <summary>One statement; the arguments are bound by position to its '?' marks, as Android binds them.</summary>
         private List<string[]> Run(string sql, string[] args)
@@ -131,8 +125,6 @@ namespace Android.Database.Sqlite
         private int _position = -1;
 
         public Cursor(List<string[]> rows) { _rows = rows; }
-
-        public int Count => _rows.Count;
 
         public bool MoveToNext() => ++_position < _rows.Count;
 

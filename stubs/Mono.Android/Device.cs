@@ -315,21 +315,24 @@ namespace Android
         internal string ResourceName(int id) =>
             _ids.TryGetValue(id, out var n) ? n.Name : throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x"));
 
-        /// <summary>The name of the resource's file in its folder; a missing one throws.</summary>
+        /// <summary>The name of the resource, whose file must be in the folder of its kind; a missing one throws.</summary>
         internal string ResourceFile(int id, string kind)
         {
             string name = ResourceName(id);
-            string folder = Path.Combine(_resourceDir, kind);
-            if (_ids[id].Kind != kind || !Directory.Exists(folder) || !Directory.GetFiles(folder, name + ".*").Any())
-                throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x") + " (" + kind + "/" + name + ")");
+            if (_ids[id].Kind != kind)
+                throw new Resources.NotFoundException("Resource ID #0x" + id.ToString("x") + " is not " + kind);
+            FilePath(kind, name);
             return name;
         }
 
-        private XElement Layout(int id)
+        private string FilePath(string kind, string name)
         {
-            ResourceFile(id, "layout");
-            return XDocument.Load(Directory.GetFiles(Path.Combine(_resourceDir, "layout"), ResourceName(id) + ".*")[0]).Root;
+            string folder = Path.Combine(_resourceDir, kind);
+            string[] files = Directory.Exists(folder) ? Directory.GetFiles(folder, name + ".*") : System.Array.Empty<string>();
+            return files.Length > 0 ? files[0] : throw new Resources.NotFoundException(kind + "/" + name);
         }
+
+        private XElement Layout(int id) => XDocument.Load(FilePath("layout", ResourceFile(id, "layout"))).Root;
 
         internal View Inflate(int layoutId, Context context) => Build(Layout(layoutId), context);
 
@@ -358,8 +361,8 @@ namespace Android
                     case "id": view.Id = _viewIds.TryGetValue(reference, out var id) ? id : throw new Resources.NotFoundException("id/" + reference); break;
                     case "text": ((TextView)view).Text = value.StartsWith("@string/") ? Named(Strings, reference) : value; break;
                     case "entries": ((Spinner)view).Entries = Named(Arrays, reference); break;
-                    case "src": ((ImageView)view).Image = Drawable(reference); break;
-                    case "background": view.Background = new Android.Graphics.Drawables.Drawable(Drawable(reference)); break;
+                    case "src": FilePath("drawable", reference); ((ImageView)view).Image = reference; break;
+                    case "background": FilePath("drawable", reference); view.Background = new Android.Graphics.Drawables.Drawable(reference); break;
                     case "visibility": view.Visibility = Enum.Parse<ViewStates>(value, true); break;
                 }
             }
@@ -378,16 +381,8 @@ namespace Android
             }
         }
 
-        private static T Named<T>(Dictionary<string, T> values, string name) =>
+        internal static T Named<T>(Dictionary<string, T> values, string name) =>
             values.TryGetValue(name, out var value) ? value : throw new Resources.NotFoundException(name);
-
-        private string Drawable(string name)
-        {
-            string folder = Path.Combine(_resourceDir, "drawable");
-            if (!Directory.Exists(folder) || !Directory.GetFiles(folder, name + ".*").Any())
-                throw new Resources.NotFoundException("drawable/" + name);
-            return name;
-        }
 
         // ---- the screen ----
 

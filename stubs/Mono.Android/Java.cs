@@ -13,7 +13,6 @@ namespace Java.Lang
         private Object(object value) { _value = value; }
 
         public static implicit operator Object(int value) => new Object(value);
-        public static implicit operator Object(long value) => new Object(value);
         public static implicit operator Object(string value) => value == null ? null : new Object(value);
 
         public override string ToString() => _value != null ? _value.ToString() : base.ToString();
@@ -31,8 +30,6 @@ namespace Java.Lang
 
     public sealed class Class : Object
     {
-        public System.Type Type { get; private set; }
-
-        public static Class FromType(System.Type type) => new Class { Type = type };
+        public static Class FromType(System.Type type) => new Class();
     }
 }

@@ -20,8 +20,6 @@ namespace Android.OS
         {
             private int _held;
 
-            public bool IsHeld => _held > 0;
-
             public void Acquire()
             {
                 _held++;
@@ -76,7 +74,7 @@ namespace Android.Text
 
 namespace Android.Util
 {
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2 }
+    public enum ComplexUnitType { Px = 0 }
 }
 
 namespace Android.Runtime

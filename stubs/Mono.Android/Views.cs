@@ -13,9 +13,8 @@ namespace Android.Views
 
     public class View : Java.Lang.Object
     {
-        public View(Context context) { Context = context; }
+        public View(Context context) { }
 
-        public Context Context { get; }
         public int Id { get; set; }
         public ViewStates Visibility { get; set; }
         public bool Enabled { get; set; } = true;
@@ -102,13 +101,7 @@ namespace Android.Views
 
         internal LayoutInflater(Context context) { _context = context; }
 
-        public View Inflate(int resource, ViewGroup root, bool attachToRoot)
-        {
-            var view = Device.Current.Inflate(resource, _context);
-            if (attachToRoot)
-                root.AddView(view);
-            return view;
-        }
+        public View Inflate(int resource, ViewGroup root, bool attachToRoot) => Device.Current.Inflate(resource, _context);
     }
 }
 
@@ -140,7 +133,7 @@ namespace Android.Widget
 
         public TextView(Context context) : base(context) { }
 
-        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
+        public enum BufferType { Normal = 0 }
 
         public string Text { get => _text; set => _text = value ?? ""; }
 
@@ -169,18 +162,16 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Position = position; Id = id; }
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Position = position; }
 
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Position = position; Id = id; }
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Position = position; }
 
             public int Position { get; }
-            public long Id { get; }
         }
     }
 

@@ -244,10 +244,16 @@ namespace RacingServer
             return "1";
         }
 
+        /// <summary>The posted game (guid, game_ref) and the asker's (user_ref) side of it, or null.</summary>
+        private GamePlayer MySide(IFormCollection form, out Game game)
+        {
+            game = State.FindGame(Text(form, "guid"), Int(form, "game_ref"));
+            return game?.Side(Int(form, "user_ref"));
+        }
+
         private string Rematch(IFormCollection form)
         {
-            Game game = State.FindGame(Text(form, "guid"), Int(form, "game_ref"));
-            GamePlayer mine = game?.Side(Int(form, "user_ref"));
+            GamePlayer mine = MySide(form, out Game game);
             if (mine == null)
             {
                 return "0";
@@ -263,9 +269,8 @@ namespace RacingServer
         private string PostRound(IFormCollection form)
         {
             Account user = State.FindUser(Int(form, "user_ref"));
-            Game game = State.FindGame(Text(form, "guid"), Int(form, "game_ref"));
-            GamePlayer mine = user == null ? null : game?.Side(user.Ref);
-            if (mine == null || !game.Accepted)
+            GamePlayer mine = MySide(form, out Game game);
+            if (user == null || mine == null || !game.Accepted)
             {
                 return Invariant($"0,{user?.Reruns ?? 0}\n");
             }
@@ -307,8 +312,7 @@ namespace RacingServer
 
         private string GetRounds(IFormCollection form)
         {
-            Game game = State.FindGame(Text(form, "guid"), Int(form, "game_ref"));
-            GamePlayer mine = game?.Side(Int(form, "user_ref"));
+            GamePlayer mine = MySide(form, out Game game);
             if (mine == null)
             {
                 return "";

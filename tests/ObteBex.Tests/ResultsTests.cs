@@ -34,7 +34,6 @@ namespace ObteBex.Tests
         // Posts rounds in the first game waiting on this player.
         private static void Play(Device p, params double[] reactions)
         {
-            p.Run("show"); // the stand-in's database follows the last phone used
             var user = new User(p.Top);
             ObteBexGame game = user.GetGameStats().GetGames().First(g => g.MyTurn);
             foreach (double r in reactions)
