@@ -150,7 +150,7 @@ namespace ObteBex
                                 + "&registrationId=" + registrationId   
                                 + "&user_ref=" + player.UserRef;
 
-            WebRequest webRequest = WebRequest.Create("http://www.racetimer.example/tools/csv/register_push.php");
+            WebRequest webRequest = WebRequest.Create("https://www.racetimer.example/tools/csv/register_push.php");
             webRequest.Method = "POST";
 
             byte[] byteArray = Encoding.UTF8.GetBytes(postContent);

@@ -193,7 +193,7 @@ namespace ObteBex
         {
             string post_data = "application=ObteBex&username=" + FormValue(username) + "&user=" + FormValue(userpassword);
             bool result = false;
-            System.Net.WebRequest myReq = System.Net.WebRequest.Create("http://www.racing-stats.example/tools/csv/validate_user.php");
+            System.Net.WebRequest myReq = System.Net.WebRequest.Create("https://www.racing-stats.example/tools/csv/validate_user.php");
             myReq.Method = "POST";
             byte[] send = Encoding.UTF8.GetBytes(post_data);
             myReq.ContentType = "application/x-www-form-urlencoded";
@@ -337,7 +337,7 @@ namespace ObteBex
                 string post_data = "application=ObteBex"
                 + "&dev_id=" + FormValue(dev_id)
                 + "&user_ref=" + _userRef.ToString();
-                System.Net.WebRequest myReq = System.Net.WebRequest.Create("http://www.racing-stats.example/tools/csv/get_push_registration.php");
+                System.Net.WebRequest myReq = System.Net.WebRequest.Create("https://www.racing-stats.example/tools/csv/get_push_registration.php");
                 myReq.Method = "POST";
                 byte[] send = Encoding.UTF8.GetBytes(post_data);
                 myReq.ContentType = "application/x-www-form-urlencoded";
@@ -364,7 +364,7 @@ namespace ObteBex
         {
             string post_data = "application=ObteBex&signup_source=obtebex&username=" + FormValue(username) + "&email=" + FormValue(email) + "&password=" + FormValue(password);
             bool result = false;
-            System.Net.WebRequest myReq = System.Net.WebRequest.Create("http://www.racing-stats.example/tools/csv/create_account.php");
+            System.Net.WebRequest myReq = System.Net.WebRequest.Create("https://www.racing-stats.example/tools/csv/create_account.php");
             myReq.Method = "POST";
             byte[] send = Encoding.UTF8.GetBytes(post_data);
             myReq.ContentType = "application/x-www-form-urlencoded";
@@ -395,7 +395,7 @@ namespace ObteBex
         {
             string post_data = "application=ObteBex&signup_source=obtebex&existing_user=" + this.UserRef + "&username=" + FormValue(username) + "&email=" + FormValue(email) + "&password=" + FormValue(password);
             bool result = false;
-            System.Net.WebRequest myReq = System.Net.WebRequest.Create("http://www.racing-stats.example/tools/csv/convert_account.php");
+            System.Net.WebRequest myReq = System.Net.WebRequest.Create("https://www.racing-stats.example/tools/csv/convert_account.php");
             myReq.Method = "POST";
             byte[] send = Encoding.UTF8.GetBytes(post_data);
             myReq.ContentType = "application/x-www-form-urlencoded";

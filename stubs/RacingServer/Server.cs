@@ -1,11 +1,21 @@
 // Stand-in of the game's server: ObteBex's RacingServer stand-in, state in memory per instance.
 // An ASP.NET Core minimal API answering the app's form posts in plain text, routed by path only
-// (the app reaches it through an HTTP proxy setting, so requests come in absolute form).
+// (the app reaches it through an HTTP proxy setting, so requests come in absolute form; an https call
+// comes as a CONNECT, tunnelled to the server's own TLS endpoint, whose certificate is made at start).
 using System;
+using System.Buffers;
 using System.Globalization;
+using System.IO;
+using System.IO.Pipelines;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Connections;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Hosting;
@@ -17,11 +27,15 @@ namespace RacingServer
     public sealed class Server : IDisposable
     {
         private readonly WebApplication _app;
+        private readonly int _tlsPort;
 
         public string Url { get; }
         public State State { get; } = new State();
 
-        /// <summary>Builds and starts the server; "http://127.0.0.1:0" picks a free port.</summary>
+        /// <summary>The self-signed certificate of the TLS endpoint, made for the app's server host names.</summary>
+        public X509Certificate2 Certificate { get; } = SelfSigned("www.racing-stats.example", "www.racetimer.example");
+
+        /// <summary>Builds and starts the server on an http url; port 0 picks a free port. The TLS endpoint takes a free port.</summary>
         public Server(string urls)
         {
             WebApplicationBuilder builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions
@@ -30,7 +44,12 @@ namespace RacingServer
                 ContentRootPath = AppContext.BaseDirectory
             });
             builder.Logging.ClearProviders();
-            builder.WebHost.UseUrls(urls);
+            var address = new Uri(urls);
+            builder.WebHost.ConfigureKestrel(kestrel =>
+            {
+                kestrel.Listen(IPAddress.Parse(address.Host), address.Port, http => http.Use(next => connection => Tunnel(connection, next)));
+                kestrel.Listen(IPAddress.Loopback, 0, tls => tls.UseHttps(Certificate));
+            });
             _app = builder.Build();
 
             Tool("validate_user", ValidateUser);
@@ -57,7 +76,51 @@ namespace RacingServer
             Map("/feedback/post.php", PostFeedback);
 
             _app.StartAsync().GetAwaiter().GetResult();
-            Url = _app.Urls.First();
+            Url = _app.Urls.First(u => u.StartsWith("http:"));
+            _tlsPort = new Uri(_app.Urls.First(u => u.StartsWith("https:"))).Port;
+        }
+
+        private static X509Certificate2 SelfSigned(params string[] hosts)
+        {
+            using RSA key = RSA.Create(2048);
+            var request = new CertificateRequest("CN=RacingServer stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var names = new SubjectAlternativeNameBuilder();
+            foreach (string host in hosts)
+            {
+                names.AddDnsName(host);
+            }
+            request.CertificateExtensions.Add(names.Build());
+            using X509Certificate2 made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+            return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
+        }
+
+        /// <summary>A proxy's CONNECT is answered and its bytes carried to the TLS endpoint; anything else goes on to HTTP.</summary>
+        private async Task Tunnel(ConnectionContext connection, ConnectionDelegate next)
+        {
+            var input = connection.Transport.Input;
+            while (true)
+            {
+                ReadResult read = await input.ReadAsync();
+                string head = Encoding.ASCII.GetString(read.Buffer.ToArray());
+                if (!"CONNECT ".StartsWith(head.Substring(0, Math.Min(8, head.Length))) || read.IsCompleted)
+                {
+                    input.AdvanceTo(read.Buffer.Start);
+                    await next(connection);
+                    return;
+                }
+                int end = head.IndexOf("\r\n\r\n", StringComparison.Ordinal);
+                if (end >= 0)
+                {
+                    input.AdvanceTo(read.Buffer.GetPosition(end + 4));
+                    break;
+                }
+                input.AdvanceTo(read.Buffer.Start, read.Buffer.End);
+            }
+            await connection.Transport.Output.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+            using var tls = new TcpClient();
+            await tls.ConnectAsync(IPAddress.Loopback, _tlsPort);
+            Stream stream = tls.GetStream();
+            await Task.WhenAny(input.CopyToAsync(stream), stream.CopyToAsync(connection.Transport.Output));
         }
 
         public void Dispose()
@@ -78,6 +141,7 @@ namespace RacingServer
                 string text;
                 lock (State.Sync)
                 {
+                    State.Posts.Add(new Post(path, ctx.Request.IsHttps));
                     text = answer(form);
                 }
                 return Results.Text(text, "text/plain; charset=utf-8", Encoding.UTF8);
@@ -375,16 +439,24 @@ namespace RacingServer
     {
         private static void Main(string[] args)
         {
-            string urls = "http://127.0.0.1:8765";
+            string urls = "http://127.0.0.1:8765", cert = null;
             for (int i = 0; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--urls")
                 {
                     urls = args[i + 1];
                 }
+                else if (args[i] == "--cert")
+                {
+                    cert = args[i + 1];
+                }
             }
             using (var server = new Server(urls))
             {
+                if (cert != null)
+                {
+                    File.WriteAllText(cert, server.Certificate.ExportCertificatePem());
+                }
                 Console.WriteLine("RacingServer listening on " + server.Url);
                 server.WaitForShutdown();
             }

@@ -1,6 +1,6 @@
 // Stand-in of the game's server: ObteBex's RacingServer stand-in, state in memory per instance.
-// The accounts, games, open random requests, rerun purchases, push registrations and feedback that
-// one Server holds; read and change them only under Sync.
+// The accounts, games, open random requests, rerun purchases, push registrations, feedback and posts
+// taken (path, and whether over TLS) that one Server holds; read and change them only under Sync.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,6 +19,7 @@ namespace RacingServer
         public List<RerunPurchase> Purchases { get; } = new List<RerunPurchase>();
         public Dictionary<string, string> PushRegistrations { get; } = new Dictionary<string, string>();
         public List<FeedbackEntry> Feedback { get; } = new List<FeedbackEntry>();
+        public List<Post> Posts { get; } = new List<Post>();
         public Random Random { get; } = new Random();
 
         public Account FindUser(int userRef) => Users.FirstOrDefault(u => u.Ref == userRef);
@@ -140,4 +141,6 @@ namespace RacingServer
     }
 
     public sealed record FeedbackEntry(string Name, string Email, string Msg);
+
+    public sealed record Post(string Path, bool Tls);
 }

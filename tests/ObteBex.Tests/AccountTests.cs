@@ -36,6 +36,7 @@ namespace ObteBex.Tests
             Phone.Run("type txtPassword secret");
             Phone.Run("tap btnOK");
             Assert.IsType<MainActivity>(Phone.Top);
+            Assert.False(InCleartext("validate_user"));
         }
 
         [Fact]
@@ -46,6 +47,7 @@ namespace ObteBex.Tests
             Assert.IsType<MainActivity>(Phone.Top);
             Assert.Contains("Account created!", Phone.Toasts);
             Assert.False(Server.State.FindUser("maker").Guest);
+            Assert.False(InCleartext("create_account"));
         }
 
         [Fact]
@@ -83,6 +85,7 @@ namespace ObteBex.Tests
             var user = Server.State.FindUser(1);
             Assert.Equal("convert", user.Name);
             Assert.False(user.Guest);
+            Assert.False(InCleartext("convert_account"));
         }
 
         [Fact]

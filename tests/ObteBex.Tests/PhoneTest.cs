@@ -1,9 +1,11 @@
 // Test helpers: each test gets a RacingServer stand-in started in-process on a free loopback port, the app's
-// server calls pointed at it by the proxy setting, and phones (the Android stand-in's Device) with fresh data.
+// server calls pointed at it by the proxy setting (its https calls trusting the stand-in's own certificate), and phones (the Android stand-in's Device) with fresh data.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using Android;
 using RacingServer;
 using Xunit;
@@ -16,11 +18,14 @@ namespace ObteBex.Tests
     {
         protected readonly Server Server = new Server("http://127.0.0.1:0");
         private readonly List<Device> _phones = new List<Device>();
+        private readonly CultureInfo _culture = CultureInfo.CurrentCulture;
         protected readonly Device Phone;
 
         protected PhoneTest()
         {
             WebRequest.DefaultWebProxy = new WebProxy(Server.Url);
+            ServicePointManager.ServerCertificateValidationCallback = (request, certificate, chain, errors) =>
+                (errors & ~SslPolicyErrors.RemoteCertificateChainErrors) == 0 && certificate.GetCertHashString() == Server.Certificate.GetCertHashString();
             Phone = NewPhone();
         }
 
@@ -32,6 +37,23 @@ namespace ObteBex.Tests
             _phones.Add(phone);
             return phone;
         }
+
+        /// <summary>Runs the action while the server can't be reached: the proxy names a closed loopback port.</summary>
+        protected void Offline(Action action)
+        {
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+            try
+            {
+                action();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = new WebProxy(Server.Url);
+            }
+        }
+
+        /// <summary>Whether the path was posted to the server without TLS.</summary>
+        protected bool InCleartext(string tool) => Server.State.Posts.Contains(new Post("/tools/csv/" + tool + ".php", false));
 
         /// <summary>Creates an account from the log-in screen, which then opens the main screen.</summary>
         protected static Device SignUp(Device phone, string name)
@@ -49,6 +71,7 @@ namespace ObteBex.Tests
             foreach (var phone in _phones)
                 phone.Dispose();
             Server.Dispose();
+            CultureInfo.CurrentCulture = _culture;
         }
     }
 }

@@ -27,6 +27,7 @@ namespace ObteBex.Tests
             Assert.IsType<MainActivity>(Phone.Top);
             Assert.Equal(registration, Phone.Top.GetSharedPreferences("ObteBex.Config", FileCreationMode.Private).GetString("push_registration", "expired"));
             Assert.Equal(registration, Server.State.PushRegistrations[DeviceId()]);
+            Assert.False(InCleartext("register_push") || InCleartext("get_push_registration"));
         }
 
         [Fact]
