@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Net;
 using Android.App;
@@ -55,8 +56,8 @@ namespace ObteBex
         public void AcceptGame(ObteBexGame game)
         {
             string paramString = "application=ObteBex" +
-                "&player2_dialin=" + game.MyDialin.ToString("F2") + 
-                "&player2_rollout=" + game.MyRollout.ToString("F3") + 
+                "&player2_dialin=" + game.MyDialin.ToString("F2", CultureInfo.InvariantCulture) + 
+                "&player2_rollout=" + game.MyRollout.ToString("F3", CultureInfo.InvariantCulture) + 
                 "&player2_accepted=1" + 
                 "&player2_ref=" + _userRef.ToString() + 
                 "&game_ref=" + game.Ref.ToString() +

@@ -105,8 +105,14 @@ namespace ObteBex
 			User u = new User(this);
 			GameManager gm = u.GetGameStats();
 			
-			_game.MyDialin = Convert.ToDouble(txtDialin.Text);
-			_game.MyRollout = Convert.ToDouble(txtRollout.Text);
+			double dialin, rollout;
+			if (!double.TryParse(txtDialin.Text, out dialin) || !double.TryParse(txtRollout.Text, out rollout))
+			{
+				Toast.MakeText(Application, "Please enter a dial-in and a rollout.", ToastLength.Long).Show();
+				return;
+			}
+			_game.MyDialin = dialin;
+			_game.MyRollout = rollout;
 			
 			// The screen closes right after accepting, and Invitations reloads its list when it
 			// resumes.

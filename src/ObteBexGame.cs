@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using System.Xml.Serialization;
+using System.Globalization;
 using Xamarin.InAppBilling;
 using Android.Content;
 
@@ -32,11 +33,11 @@ namespace ObteBex
             _rounds = Convert.ToInt32(rounds);
             _guid = guid;
             _opp = opp_username;
-            _myDialin = Convert.ToDouble(user_dial);
-            _myRollout = Convert.ToDouble(user_roll);
+            _myDialin = Convert.ToDouble(user_dial, CultureInfo.InvariantCulture);
+            _myRollout = Convert.ToDouble(user_roll, CultureInfo.InvariantCulture);
             _myLane = (user_lane.Equals("left"))? "left" : "right";
-            _oppDialin = Convert.ToDouble(opp_dial);
-            _oppRollout = Convert.ToDouble(opp_roll);
+            _oppDialin = Convert.ToDouble(opp_dial, CultureInfo.InvariantCulture);
+            _oppRollout = Convert.ToDouble(opp_roll, CultureInfo.InvariantCulture);
             _oppLane = (opp_lane.Equals("left"))? "left" : "right";
             _treeType = (tree.Equals("sportsman_500")) ? "sportsman_500" : "pro_400";
 
@@ -286,7 +287,7 @@ namespace ObteBex
 
             var URI = "http://www.racetree.example/tools/csv/post_round.php";
             string parameters = "application=ObteBex&reaction=" + 
-                reaction.ToString("F3") + 
+                reaction.ToString("F3", CultureInfo.InvariantCulture) + 
                 "&guid=" + 
                 _guid + 
                 "&game_ref=" + _gameRef + 

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Android;
 using Android.Views;
@@ -48,8 +49,9 @@ namespace ObteBex.Tests
         private static bool Shown(Device p, int id) => p.Top.FindViewById<View>(id).Visibility == ViewStates.Visible;
 
         [Fact]
-        public void InvitesAreAcceptedOneByOneAndTurnActive()
+        public void InvitesAreAcceptedOneByOneAndTurnActiveOnAPhoneWithCommaDecimals()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Device alice = SignUp(Phone, "alice"), bob = SignUp(NewPhone(), "bob");
             Match(alice, bob, 0);
             Match(alice, bob, 1);
@@ -65,7 +67,12 @@ namespace ObteBex.Tests
             Assert.Equal("Sportsman (0.500)", alice.Find<TextView>("txtTree").Text);
             Assert.Equal("5", alice.Find<TextView>("txtRounds").Text);
             Assert.Equal("bob", alice.Find<TextView>("txtOpponent").Text);
-            alice.Run("type txtDialin 10.50");
+            Assert.Equal("0,290", alice.Find<EditText>("txtRollout").Text);
+            alice.Run("type txtDialin");
+            alice.Run("tap btnOK");
+            Assert.IsType<InviteDetails>(alice.Top);
+            Assert.Equal("Please enter a dial-in and a rollout.", alice.Toasts.Last());
+            alice.Run("type txtDialin 10,50");
             alice.Run("tap btnOK");
             Assert.Equal(1, alice.Find<ListView>("lvInvites").Adapter.Count);
             alice.Run("item lvInvites 0");
@@ -76,7 +83,7 @@ namespace ObteBex.Tests
             Assert.IsType<MainActivity>(alice.Top);
             Game[] games = Server.State.Games.Skip(2).ToArray();
             Assert.All(games, g => Assert.True(g.Accepted && g.One.Ref == 2 && g.Two.Ref == 1));
-            Assert.Equal(10.5, games[0].Two.Dialin);
+            Assert.Equal((10.5, 0.29), (games[0].Two.Dialin, games[0].Two.Rollout));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Android;
 using Android.Widget;
@@ -64,11 +65,13 @@ namespace ObteBex.Tests
         }
 
         [Fact]
-        public void AComputerGamePlayedToTheEndLeavesActiveGamesAndShowsItsWinnerInResults()
+        public void AComputerGamePlayedToTheEndOnAPhoneWithCommaDecimalsShowsItsWinnerInResults()
         {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Phone.Run("tap btnGuest");
             ComputerGame(Phone);
             Assert.IsType<PracticeTree>(Phone.Top);
+            Assert.Equal("11,00", Text(Phone, "txtDial1"));
             var me = Server.State.Games[0].One;
             for (int round = 1; round <= 3; round++)
             {
