@@ -65,11 +65,13 @@ namespace ObteBex
             tvOpponent.SetText ("Opponent: " + item.Opponent, TextView.BufferType.Normal);
 
             // A status equal to the opponent's name means the opponent won, and the row turns
-            // blue.
+            // blue; any other status clears the colour a recycled row may still carry.
             if (item.Status.Equals(item.Opponent)) {
                 myBG.SetBackgroundDrawable(context.Resources.GetDrawable(Resource.Drawable.active_bg_blue));
             } else if (item.Status.Equals("Declined")) {
                 myBG.SetBackgroundDrawable(context.Resources.GetDrawable(Resource.Drawable.active_bg_gray));
+            } else {
+                myBG.SetBackgroundDrawable(null);
             }
 
             // The status is written after the colour, and always, so recycled rows never show a

@@ -102,6 +102,7 @@ namespace ObteBex.Tests
             Assert.Null(won.FindViewById(Id.ll1).Background);
             Assert.Equal("Winner: Computer", Text(lost, Id.grid_item_status));
             Assert.Equal("active_bg_blue", lost.FindViewById(Id.ll1).Background.ToString());
+            Assert.Null(alice.Find<ListView>("lvResults").Adapter.GetView(1, lost, null).FindViewById(Id.ll1).Background);
 
             alice.Run("item lvResults 0");
             Assert.IsType<Results>(alice.Top);
