@@ -88,13 +88,22 @@ namespace ObteBex
 
             // The request body must be written and the stream closed before GetResponse, which
             // sends the request.
-            Stream newStream = webRequest.GetRequestStream();
-            newStream.Write(byteArray, 0, byteArray.Length);
-            newStream.Close();
+            try
+            {
+                Stream newStream = webRequest.GetRequestStream();
+                newStream.Write(byteArray, 0, byteArray.Length);
+                newStream.Close();
 
-            // This runs on the UI thread and blocks until the server answers; a network failure
-            // throws here before the toast or Finish.
-            WebResponse webResponse = webRequest.GetResponse();
+                // This runs on the UI thread and blocks until the server answers; a network failure
+                // keeps the form open with a message, to be sent again.
+                WebResponse webResponse = webRequest.GetResponse();
+                webResponse.Close();
+            }
+            catch (WebException)
+            {
+                Toast.MakeText(Application, "Unable to send feedback.  Please try again.", ToastLength.Long).Show();
+                return;
+            }
 
             string text = "Thank you! Your time is appreciated";
             Toast.MakeText(Application, text, ToastLength.Long).Show();

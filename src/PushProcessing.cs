@@ -87,6 +87,11 @@ namespace ObteBex
                     HandleMessage(context, intent);
                 }
             }
+            catch (WebException)
+            {
+                // The server could not be reached: the registration is dropped, and the main screen
+                // asks GCM again at its next start, as the server then still has none.
+            }
             finally
             {
                 lock (LOCK)

@@ -157,7 +157,7 @@ namespace ObteBex.Tests
         }
 
         [Fact]
-        public void FeedbackCancelPostsNothingAndAnEmptyFormStillPosts()
+        public void FeedbackCancelOrAnUnreachableServerPostsNothingAndAnEmptyFormStillPosts()
         {
             SignUp(Phone, "gus");
             Phone.Run("menu mnuFeedback");
@@ -165,6 +165,10 @@ namespace ObteBex.Tests
             Assert.IsType<MainActivity>(Phone.Top);
             Assert.Empty(Server.State.Feedback);
             Phone.Run("menu mnuFeedback");
+            Offline(() => Phone.Run("tap btnOK"));
+            Assert.IsType<Feedback>(Phone.Top);
+            Assert.Equal("Unable to send feedback.  Please try again.", Phone.Toasts.Last());
+            Assert.Empty(Server.State.Feedback);
             Phone.Run("tap btnOK");
             Assert.Equal(new FeedbackEntry("", "", ""), Server.State.Feedback.Single());
             Assert.IsType<MainActivity>(Phone.Top);

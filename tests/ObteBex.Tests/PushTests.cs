@@ -44,7 +44,7 @@ namespace ObteBex.Tests
         }
 
         [Fact]
-        public void AnotherGcmActionPostsNothingAndStillReleasesTheWakeLock()
+        public void AnotherGcmActionOrAnUnreachableServerPostsNothingAndStillReleasesTheWakeLock()
         {
             Phone.Run("tap btnGuest");
             int acquired = Phone.WakeLocksAcquired, toasts = Phone.Toasts.Count;
@@ -52,8 +52,10 @@ namespace ObteBex.Tests
 
             Phone.Top.SendBroadcast(new Intent("com.google.android.gcm.intent.RETRY").AddCategory("com.fenrenex.obtebex"));
             Phone.Run("show");
+            Phone.Top.SendBroadcast(new Intent("com.google.android.c2dm.intent.REGISTRATION").AddCategory("com.fenrenex.obtebex").PutExtra("registration_id", "gcm-lost"));
+            Offline(() => Phone.Run("show"));
 
-            Assert.Equal(acquired + 1, Phone.WakeLocksAcquired);
+            Assert.Equal(acquired + 2, Phone.WakeLocksAcquired);
             Assert.Equal(Phone.WakeLocksAcquired, Phone.WakeLocksReleased);
             Assert.Equal(toasts, Phone.Toasts.Count);
             Assert.Empty(Phone.Notifications);
