@@ -114,6 +114,11 @@ namespace ObteBex
         private void StartRefreshThread()
         {
             _abortThread = false;
+            // A refresher still sleeping from before a pause goes on; only one runs at a time.
+            if (_refresher != null && _refresher.IsAlive)
+            {
+                return;
+            }
             _refresher = new Thread(new ThreadStart(RefresherThread));
             _refresher.Start();
         }

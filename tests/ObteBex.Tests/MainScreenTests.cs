@@ -43,6 +43,20 @@ namespace ObteBex.Tests
         }
 
         [Fact]
+        public void TheMainScreenRefreshesOnceAMinuteAfterAPauseAndResume()
+        {
+            SignUp(Phone, "rex");
+            Phone.Run("menu mnuAbout");
+            Phone.Run("tap btnOK");
+            int Refreshes() => Server.State.Posts.Count(p => p.Path == "/tools/csv/game_stats.php");
+            int before = Refreshes();
+
+            Phone.Run("wait 61");
+
+            Assert.Equal(before + 1, Refreshes());
+        }
+
+        [Fact]
         public void RandomRequestWaitsOnTheMainScreenUntilASecondUserMatchesIt()
         {
             SignUp(Phone, "ria");
