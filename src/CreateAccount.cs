@@ -59,7 +59,7 @@ namespace ObteBex
 		private void btnOK_Click(object sender, EventArgs e)
 		{			
 			User u = new User(this);
-			// When the name or email is not available, nothing happens and no message is shown.
+			// When the name or email is not available, a message says so and the screen stays.
 			if (u.IsAvailable(txtUsername.Text, txtEmail.Text))
 			{
                 if (u.CreateAccount(txtUsername.Text, txtEmail.Text, txtPassword.Text))
@@ -78,6 +78,10 @@ namespace ObteBex
 				{
 					RunOnUiThread(() =>  { Toast.MakeText(this.Application, "Unable to create account.  Please try a different username.",ToastLength.Long).Show(); } );
 				}
+			}
+			else
+			{
+				RunOnUiThread(() =>  { Toast.MakeText(this.Application, "Username or email is taken.  Please try a different one.", ToastLength.Long).Show(); } );
 			}
 		}
     }		

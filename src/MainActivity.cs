@@ -334,7 +334,7 @@ namespace ObteBex
                 Toast.MakeText(context, text, ToastLength.Long).Show();
                 //let's make the notification 
                 var resultIntent = new Intent(Android.App.Application.Context, typeof(MainActivity));
-                TaskStackBuilder stackBuilder = TaskStackBuilder.Create(Android.App.Application.Context);
+                Android.Support.V4.App.TaskStackBuilder stackBuilder = Android.Support.V4.App.TaskStackBuilder.Create(Android.App.Application.Context);
                 stackBuilder.AddParentStack(Java.Lang.Class.FromType(typeof(MainActivity)));
                 stackBuilder.AddNextIntent(resultIntent);
                 var notificationPendingIntentFromStackBuilder = stackBuilder.GetPendingIntent(0, (int)PendingIntentFlags.UpdateCurrent);

@@ -178,7 +178,7 @@ namespace ObteBex
             if (count > 0 && read2[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2);
+                string return_str = new string(read2, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], true);
             }
@@ -209,7 +209,7 @@ namespace ObteBex
             if (count > 0 && read2[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2);
+                string return_str = new string(read2, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], return_codes[2].Equals("1"));
             }
@@ -380,7 +380,7 @@ namespace ObteBex
             if (count > 0 && read2[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2);
+                string return_str = new string(read2, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], false);
             }
@@ -411,7 +411,7 @@ namespace ObteBex
             if (count > 0 && read2[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2);
+                string return_str = new string(read2, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], false);
             }

@@ -60,7 +60,7 @@ namespace ObteBex.Tests
             SignUp(NewPhone(), "taken");
             SignUp(Phone, "taken");
             Assert.IsType<CreateAccount>(Phone.Top);
-            Assert.Empty(Phone.Toasts);
+            Assert.Equal("Username or email is taken.  Please try a different one.", Assert.Single(Phone.Toasts));
         }
 
         [Fact]
