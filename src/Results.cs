@@ -29,7 +29,7 @@ namespace ObteBex
       private static Dialog dialog;
       private static Context parent;
 
-      private static GameResult staticResult;
+      private static GameResult selectedResult;
       private CustomResultListAdapter lvResultsAA;
       private ListView lvResults;
 
@@ -76,21 +76,19 @@ namespace ObteBex
       private void lvResults_ItemClick(object sender, Android.Widget.AdapterView.ItemClickEventArgs e)
       {
 
-        staticResult = lvResultsAA.GetItemAtPosition(e.Position);
+        selectedResult = lvResultsAA.GetItemAtPosition(e.Position);
 
         // An empty status means the opponent has not finished, so no details are shown.
-        if (staticResult.Status.Equals(""))
+        if (selectedResult.Status.Equals(""))
         {
           RunOnUiThread(() => Toast.MakeText(Application, "Waiting on Opponent", ToastLength.Short).Show());
           return;
         }
 
-        Intent intent = null;
-
-        intent = new Intent(this, typeof(DetailedResults));
+        Intent intent = new Intent(this, typeof(DetailedResults));
         // DetailedResults needs both game_ref and guid to identify the game.
-        intent.PutExtra("game_ref", staticResult.GameRef);
-        intent.PutExtra("guid", staticResult.Guid);
+        intent.PutExtra("game_ref", selectedResult.GameRef);
+        intent.PutExtra("guid", selectedResult.Guid);
         RunOnUiThread(() => 
           {
             this.StartActivityForResult(intent, REQ_DETAILS);
@@ -107,20 +105,20 @@ namespace ObteBex
         // A status equal to the opponent's name means the opponent won.
         if (requestCode == REQ_DETAILS && resultCode == Result.Ok)
         {
-          ShowCopyDialog(this, !staticResult.Status.Equals(staticResult.Opponent));
+          ShowRematchDialog(this, !selectedResult.Status.Equals(selectedResult.Opponent));
         }
       }
 
       /// <summary>
       /// Builds the rematch prompt in code; the winner flag picks the image and the headline.
       /// </summary>
-      private void ShowCopyDialog(Context mParent, bool winner)
+      private void ShowRematchDialog(Context context, bool winner)
       {
-        dialog = new Dialog(mParent);
-        parent = mParent;
+        dialog = new Dialog(context);
+        parent = context;
 
         dialog.SetTitle("Rematch?");
-        LinearLayout ll = new LinearLayout(mParent);
+        LinearLayout ll = new LinearLayout(context);
         ll.Orientation = Orientation.Vertical;
         ll.SetGravity(GravityFlags.Center);
 
@@ -142,32 +140,32 @@ namespace ObteBex
         tv2.SetPadding(4, 0, 4, 10);
         ll.AddView(tv2);
 
-        Button b1 = new Button(this);
-        b1.Text = "Yes!";
-        b1.Click += new EventHandler(b1_Click);
-        ll.AddView(b1);
+        Button btnYes = new Button(this);
+        btnYes.Text = "Yes!";
+        btnYes.Click += new EventHandler(btnYes_Click);
+        ll.AddView(btnYes);
 
-        Button b3 = new Button(this);
-        b3.Text = "No, thanks";
-        b3.Click += new EventHandler(b3_Click);
-        ll.AddView(b3);
+        Button btnNo = new Button(this);
+        btnNo.Text = "No, thanks";
+        btnNo.Click += new EventHandler(btnNo_Click);
+        ll.AddView(btnNo);
 
         dialog.SetContentView(ll);
         dialog.Show();
 
       }
 
-      public static void b1_Click(object sender, EventArgs e)
+      public static void btnYes_Click(object sender, EventArgs e)
       {
         // Uses the static result last set by an item click, so a click must happen before this
         // dialog is useful.
-        User twiddlyBits = new User(parent);
+        User user = new User(parent);
         Toast.MakeText(parent, "Rematch submitted!", ToastLength.Long).Show();
-        twiddlyBits.Rematch(staticResult);
+        user.Rematch(selectedResult);
         dialog.Dismiss();
       }
 
-      public static void b3_Click(object sender, EventArgs e)
+      public static void btnNo_Click(object sender, EventArgs e)
       {
         dialog.Dismiss();
       }
