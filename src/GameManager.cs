@@ -23,13 +23,13 @@ namespace ObteBex
         int _inviteMine;
         int _inviteOther;
 
-        public GameManager(int am, int ao, int im, int io, int user_ref, int or)
+        public GameManager(int activeMine, int activeOther, int inviteMine, int inviteOther, int user_ref, int openRandoms)
         {
-            _activeMine = am;
-            _activeOther = ao;
-            _inviteMine = im;
-            _inviteOther = io;
-            _openRandoms = or;
+            _activeMine = activeMine;
+            _activeOther = activeOther;
+            _inviteMine = inviteMine;
+            _inviteOther = inviteOther;
+            _openRandoms = openRandoms;
             _userRef = user_ref;
         }
 

@@ -26,8 +26,7 @@ namespace ObteBex
             _dtDb = new LocalRepository(parent);
             _refContext = parent;
             SQLiteDatabase db = _dtDb.ReadableDatabase;
-            ICursor cr = null;
-            cr = db.RawQuery("SELECT user_ref FROM soldador_users WHERE is_logged_in = 'true'", null);
+            ICursor cr = db.RawQuery("SELECT user_ref FROM soldador_users WHERE is_logged_in = 'true'", null);
 
             while(cr.MoveToNext())
             {
@@ -77,7 +76,7 @@ namespace ObteBex
             string regId = this.GetPushRegistration();
             if (!regId.Equals("") && !regId.Equals("expired"))
             {
-                editor.PutString("push_registration", regId.ToString().Trim());
+                editor.PutString("push_registration", regId.Trim());
                 editor.Commit();
             }
             db.Close();
@@ -102,8 +101,8 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
             read.Close();
             datas.Close();
             resp.Close();
@@ -137,9 +136,9 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
             }
@@ -153,8 +152,7 @@ namespace ObteBex
         public bool IsGuest()
         {
             ISharedPreferences prefs = _refContext.GetSharedPreferences("ObteBex.Config", FileCreationMode.Private);
-            bool gu = prefs.GetBoolean("is_guest", false);
-            return gu;
+            return prefs.GetBoolean("is_guest", false);
             
         }
 
@@ -173,12 +171,12 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2, 0, count);
+                string return_str = new string(buffer, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], true);
             }
@@ -204,12 +202,12 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2, 0, count);
+                string return_str = new string(buffer, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], return_codes[2].Equals("1"));
             }
@@ -235,29 +233,29 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
             read.Close();
             datas.Close();
             resp.Close();
 
-            int atr = 0;
-            int gl = 0;
-            int cg = 0;
-            int ga = 0;
-            int max_r = 0;
-            if (count > 0 && read2[0] == '1')
+            int activeMine = 0;
+            int activeOther = 0;
+            int inviteMine = 0;
+            int inviteOther = 0;
+            int openRandoms = 0;
+            if (count > 0 && buffer[0] == '1')
             {
-                string return_str = new string(read2);
+                string return_str = new string(buffer);
                 string[] return_codes = return_str.Split(',');
-                atr = Convert.ToInt32(return_codes[1]);
-                gl = Convert.ToInt32(return_codes[2]);
-                cg = Convert.ToInt32(return_codes[3]);
-                ga = Convert.ToInt32(return_codes[4]);
-                max_r = Convert.ToInt32(return_codes[5]);
+                activeMine = Convert.ToInt32(return_codes[1]);
+                activeOther = Convert.ToInt32(return_codes[2]);
+                inviteMine = Convert.ToInt32(return_codes[3]);
+                inviteOther = Convert.ToInt32(return_codes[4]);
+                openRandoms = Convert.ToInt32(return_codes[5]);
             }
 
-            return new GameManager(atr, gl, cg, ga, _userRef, max_r);
+            return new GameManager(activeMine, activeOther, inviteMine, inviteOther, _userRef, openRandoms);
         }
 
         public bool CreateRandomGame(string tree, string rounds, string dialin, string rollout)
@@ -285,9 +283,9 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
             }
@@ -313,9 +311,9 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
             }
@@ -348,13 +346,13 @@ namespace ObteBex
                 System.Net.WebResponse resp = myReq.GetResponse();
                 Stream datas = resp.GetResponseStream();
                 StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-                char[] read2 = new char[256];
-                int count = read.Read(read2, 0, read2.Length);
+                char[] buffer = new char[256];
+                int count = read.Read(buffer, 0, buffer.Length);
                 read.Close();
                 datas.Close();
                 resp.Close();
 
-                string return_str = new string(read2);
+                string return_str = new string(buffer);
                 output = return_str.Trim().TrimEnd('\0');
             }
             return output;
@@ -375,12 +373,12 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2, 0, count);
+                string return_str = new string(buffer, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], false);
             }
@@ -406,12 +404,12 @@ namespace ObteBex
             System.Net.WebResponse resp = myReq.GetResponse();
             Stream datas = resp.GetResponseStream();
             StreamReader read = new StreamReader(datas, Encoding.GetEncoding("utf-8"));
-            char[] read2 = new char[256];
-            int count = read.Read(read2, 0, read2.Length);
-            if (count > 0 && read2[0] == '1')
+            char[] buffer = new char[256];
+            int count = read.Read(buffer, 0, buffer.Length);
+            if (count > 0 && buffer[0] == '1')
             {
                 result = true;
-                string return_str = new string(read2, 0, count);
+                string return_str = new string(buffer, 0, count);
                 string[] return_codes = return_str.Split(',');
                 this.SetCurrentUser(return_codes[1], false);
             }
