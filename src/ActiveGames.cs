@@ -43,14 +43,14 @@ namespace ObteBex
 			_user = new User(this);
 			
 			_gm = _user.GetGameStats();
-			List<ObteBexGame> completed = _gm.GetGames();
+			List<ObteBexGame> games = _gm.GetGames();
 				
 			// A fresh adapter replaces the old one on each refresh, so items from a previous call
 			// never pile up.
 			lvResultsAA = new CustomActiveListAdapter(this);
-			for (int i = 0; i < completed.Count; i++) 
+			for (int i = 0; i < games.Count; i++) 
 			{
-            	lvResultsAA.Add(completed[i]);
+            	lvResultsAA.Add(games[i]);
 			}
 			
             if (lvResults != null)

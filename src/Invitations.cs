@@ -20,7 +20,7 @@ namespace ObteBex
     public class Invitations : Activity
     {
         private ListView lvInvites;
-		CustomActiveListAdapter lvResultsAA;
+		CustomActiveListAdapter lvInvitesAA;
 		User _user;
 		GameManager _gm;		
 		
@@ -43,23 +43,23 @@ namespace ObteBex
 			_gm = _user.GetGameStats();
 			// Invitations use the same adapter as active games, so they also show green or gray by
 			// turn.
-			List<ObteBexGame> completed = _gm.GetInvites();
+			List<ObteBexGame> invites = _gm.GetInvites();
 				
-			lvResultsAA = new CustomActiveListAdapter(this);
-			for (int i = 0; i < completed.Count; i++) 
+			lvInvitesAA = new CustomActiveListAdapter(this);
+			for (int i = 0; i < invites.Count; i++) 
 			{
-            	lvResultsAA.Add(completed[i]);
+            	lvInvitesAA.Add(invites[i]);
 			}
 			
             if (lvInvites != null)
             {
-                lvInvites.Adapter = lvResultsAA;
-                lvResultsAA.NotifyDataSetChanged();	
+                lvInvites.Adapter = lvInvitesAA;
+                lvInvitesAA.NotifyDataSetChanged();	
             }
 			
 			// With no invitations the screen closes, and again on resume once the last one has
 			// been accepted.
-			if (lvResultsAA.Count == 0)
+			if (lvInvitesAA.Count == 0)
 			{
 				Finish();
 				// The transition is set right after Finish so the closing uses these animations.
@@ -72,10 +72,8 @@ namespace ObteBex
 			
 		void lvInvites_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-            ObteBexGame item = lvResultsAA.GetItemAtPosition(e.Position);
-			Intent theIntent = null;
-
-			theIntent = new Intent(this, typeof(InviteDetails));
+            ObteBexGame item = lvInvitesAA.GetItemAtPosition(e.Position);
+			Intent theIntent = new Intent(this, typeof(InviteDetails));
 
 			// The game goes to InviteDetails as XML under "game", which that screen deserializes
 			// as ObteBexGame.
