@@ -72,12 +72,12 @@ namespace ObteBex
             string rounds = repos.GetPreference("default_rounds", "5");
             string tree = repos.GetPreference("default_tree", "Sportsman (0.500)");
 
-            string[] arr1 = Resources.GetStringArray(Resource.Array.lblRounds);
+            string[] roundsAry = Resources.GetStringArray(Resource.Array.lblRounds);
             int i1 = 0;
             // Starts at index 1, not 0, so a saved rounds value missing from the array selects the
             // second entry.
             int j1 = 1;
-            foreach (string s in arr1)
+            foreach (string s in roundsAry)
             {
                 if (s.Equals(rounds))
                 {
@@ -88,12 +88,12 @@ namespace ObteBex
             
             spinRounds.SetSelection(j1);
 
-            string[] arr = Resources.GetStringArray(Resource.Array.lblTreeTypes);
+            string[] treesAry = Resources.GetStringArray(Resource.Array.lblTreeTypes);
             int i = 0;
             // An unmatched saved tree falls back to the first array entry; a later duplicate match
             // wins.
             int j = 0;
-            foreach (string s in arr)
+            foreach (string s in treesAry)
             {
                 if (s.Equals(tree))
                 {

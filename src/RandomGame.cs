@@ -81,11 +81,11 @@ namespace ObteBex
         // If several entries match, the last match wins because q keeps being overwritten.
         this.spinRounds.SetSelection(q);
 
-        string[] toyArray = Resources.GetStringArray(Resource.Array.lblTreeTypes);
+        string[] treesAry = Resources.GetStringArray(Resource.Array.lblTreeTypes);
         p = 0;
         // Unlike rounds, an unmatched tree name falls back to index 0.
         q = 0;
-        foreach (string s in toyArray)
+        foreach (string s in treesAry)
         {
           if (s.Equals(tree))
             q = p;
