@@ -29,7 +29,7 @@ namespace ObteBex
         public ObteBexGame(string myTurn, string rounds, string guid, string opp_username, string user_dial, string user_roll, string user_lane,
             string opp_dial, string opp_roll, string opp_lane, string tree, string rounds_comp, string game_ref)
         {
-            _myTurn = (myTurn.Equals("1"))? true : false;
+            _myTurn = myTurn.Equals("1");
             _rounds = Convert.ToInt32(rounds);
             _guid = guid;
             _opp = opp_username;
@@ -96,7 +96,7 @@ namespace ObteBex
 
         public bool IsConsumed(int user, ref string token)
         {
-            bool mConsumed = true;
+            bool consumed = true;
 
             var URI = "http://www.racetree.example/tools/csv/is_consumed.php";
             string parameters = "application=ObteBex&user_ref=" + user.ToString();
@@ -140,11 +140,11 @@ namespace ObteBex
                     var breaksup = line.Split(',');
                     if (breaksup[0].Equals("0"))
                     {
-                        mConsumed = false;
+                        consumed = false;
                     }
                     else
                     {
-                        mConsumed = true;
+                        consumed = true;
                     }
 
                     if (breaksup[1].Length > 0)
@@ -155,7 +155,7 @@ namespace ObteBex
             }
             
 
-            return mConsumed;
+            return consumed;
         }
         
         public int PostRerunPurchase(int response, Xamarin.InAppBilling.Purchase purchase, int user)
