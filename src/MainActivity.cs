@@ -66,7 +66,6 @@ namespace ObteBex
             btnRandom = FindViewById<Button>(Resource.Id.btnRandom);
             btnComputer = FindViewById<Button>(Resource.Id.btnComputer);
             btnActive = FindViewById<Button>(Resource.Id.btnActive);
-            btnInvite = FindViewById<Button>(Resource.Id.btnInvite);
             btnResults = FindViewById<Button>(Resource.Id.btnResults);
             btnRefresh = FindViewById<Button>(Resource.Id.btnRefresh);
             btnAwards = FindViewById<Button>(Resource.Id.btnAwards);
